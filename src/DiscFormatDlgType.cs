@@ -1,0 +1,11 @@
+namespace SelleVan
+{
+	public enum DiscFormatDlgType
+	{
+		/// <summary>
+		/// NewProject is 0 and is therefore the default for an unset value.
+		/// </summary>
+		NewProject = 0,
+		SwitchDiscFormat = 1
+	}
+}

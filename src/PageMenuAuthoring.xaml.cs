@@ -1,0 +1,151 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using SelleVan.Common;
+
+namespace SelleVan
+{
+    /// <summary>
+    /// Interaction logic for PageMenuAuthoring.xaml
+    /// </summary>
+    public partial class PageMenuAuthoring : UserControl, IToolBarHelper
+    {
+        private bool isLoad;
+        public PageId PageId
+        {
+            get
+            {
+                return PageId.MenuAuthoringPage;
+            }
+        }
+
+        public PageMenuAuthoring()
+        {
+            InitializeComponent();
+
+
+            // The switch event only arms the flag, so the Loaded/Unloaded handlers act only on
+            // page switches that involve this page.
+            AppSolution.GetEvent<NotifySwitchPageEvent>().Subscribe(OnSwitchPage);
+        }
+
+
+        /// <summary>
+        /// Switch page notification
+        /// </summary>
+        /// <param name="args"></param>
+        private void OnSwitchPage(NotifySwitchPageEventArgs args)
+        {
+            // Both entering and leaving this page arm the flag; the next Loaded or Unloaded event
+            // then consumes it.
+            if (args.NewPage == (int)PageId)
+            {
+                isLoad = true;
+            }
+            else if (args.OldPage == (int)PageId)
+            {
+                isLoad = true;
+            }
+        }
+
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (isLoad)
+            {
+                isLoad = false;
+                // hook nctrl event
+                ControlHostElement.WndProcEvent += new WndProcHandler(control_WndProcEvent);
+
+                // Forces layout passes until the hosted native window exists, because the native
+                // side needs a valid handle. This loop blocks the UI thread until that happens.
+                while (ControlHostElement.Handle == System.IntPtr.Zero)
+                {
+                    this.UpdateLayout();
+                }
+
+                // Initialize window then call this method.
+                AMCMethods.CommandHandler(AMCCommandId.NotifyPageActiveCommand, ControlHostElement.Handle,
+                    (IntPtr)PageId);
+            }
+        }
+
+        private void UserControl_Unloaded(object sender, RoutedEventArgs e)
+        {
+
+            if (isLoad)
+            {
+                isLoad = false;
+                // The unhook and the inactive notice are posted rather than run inside Unloaded
+                // itself.
+                this.Dispatcher.BeginInvoke(new Action(delegate()
+                {
+                    // unhook nctrl event
+                    ControlHostElement.WndProcEvent -= new WndProcHandler(control_WndProcEvent);
+
+                    AMCMethods.CommandHandler(AMCCommandId.NotifyPageInActiveCommand, (IntPtr)PageId, System.IntPtr.Zero);
+                }));
+            }
+        }
+
+        /// <summary>
+        /// Forwards every message of the hosted window to the native authoring handler.
+        /// </summary>
+        void control_WndProcEvent(System.IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
+        {
+            AMCMethods.MessageHandler(hwnd, msg, wParam, lParam);
+        }
+
+        public void GetButtonDefaultStatus(ToolBarButtonId buttonId, out bool isShow, out bool isEnable)
+        {
+            switch (buttonId)
+            {
+                case ToolBarButtonId.Back:
+                case ToolBarButtonId.Next:
+                case ToolBarButtonId.SaveAs:
+                    isShow = true;
+                    isEnable = true;
+                    break;                   
+                // Undo, Redo and Save are shown but start out disabled.
+                case ToolBarButtonId.Undo:
+                case ToolBarButtonId.Redo:
+                case ToolBarButtonId.Save:
+                    isShow = true;
+                    isEnable = false;
+                    break;
+                // Any button not listed is hidden on this page.
+                default:
+                    isShow = false;
+                    isEnable = false;
+                    break;
+            }
+        }
+
+        public void DoButtonClick(ToolBarButtonId buttonId)
+        {
+            switch (buttonId)
+            {
+                case ToolBarButtonId.Save:
+                    AMCMethods.CommandHandler(AMCCommandId.AMC_SAVE_PROJECT_COMMAND, IntPtr.Zero, IntPtr.Zero);
+                     
+                    break;
+                case ToolBarButtonId.SaveAs:
+                    AMCMethods.CommandHandler(AMCCommandId.AMC_SAVEAS_PROJECT_COMMAND, IntPtr.Zero, IntPtr.Zero);
+                    break;
+                case ToolBarButtonId.Back:
+                    MainWindow.PreviousPage();
+                    break;
+                case ToolBarButtonId.Next:
+                    MainWindow.NextPage();
+                    break;
+                case ToolBarButtonId.Undo:
+                    AMCMethods.CommandHandler(AMCCommandId.AMC_UNDO_COMMAND, IntPtr.Zero, IntPtr.Zero);
+                    break;
+                case ToolBarButtonId.Redo:
+                    AMCMethods.CommandHandler(AMCCommandId.AMC_REDO_COMMAND, IntPtr.Zero, IntPtr.Zero);
+                    break;
+                default:
+                    break;
+            }
+        }
+    }
+}
