@@ -8,7 +8,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 
-using Ellemex.Framework.UXLibrary.Common;
 using Ellemex.Framework.UXLibrary.Helpers;
 using Ellemex.Framework.Wpf;
 using Ellemex.License;

@@ -27,5 +27,9 @@ namespace SelleVan
 		VirtualContentPage,
 		BDAVChaptersPage,
 		MenuAuthoringPage,
+		/// <summary>
+		/// The timeline is on the editing page.
+		/// </summary>
+		TimelinePage = EditingPage,
 	}
 }

@@ -236,6 +236,20 @@ namespace SelleVan
 
     public static class WindowExtensions
     {
+        /// <summary>
+        /// Win32 show commands.
+        /// </summary>
+        public enum WindowShow
+        {
+            SW_HIDE = 0,
+            SW_SHOW = 5
+        }
+
+        public static void ShowWindow(this DependencyObject window, WindowShow cmdShow)
+        {
+            ShowWindow(window, (int)cmdShow);
+        }
+
         public static void ShowWindow(this DependencyObject window, int cmdShow)
         {
             //Attempts to get a handle to the window

@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using Ellemex.License;
 using SelleVan.EditingUI;
 using System.Threading;
-using AppSolution;
 
 namespace SelleVan.Common
 {
