@@ -168,7 +168,11 @@ namespace SelleVan.Common
         private const int WM_APP_BURNING = 0x0C39;
         private const int WM_RECENT_PROJECT = 0x0C3F;
         private const int WM_NEWAUTOSAVEPROJECT = 0x0C40;
+        private const int WM_TOOLBAR_BUTTON_NEXT = 3228;
         private const int WM_TOOLBAR_BUTTON_ABORT = 3231;
+        private const int WM_TOOLBAR_BUTTON_BURN = 3232;
+        private const int WM_TOOLBAR_BUTTON_WRITE = 3233;
+        private const int WM_TOOLBAR_BUTTON_SWITCHDISCFORMAT = 3235;
         private const string ProjectFilter = "Ellemex Video projects (*.nvc)|*.nvc";
 
         private enum Page { None = 0, Start = 1, CaptureToHD = 2, CaptureToMedia = 3, Content = 4, AVChapters = 5, Preview = 7, RecordSetup = 8, Record = 9, Editing = 10, PVRChapters = 11, Export = 12, MenuAuthoring = 20 }
@@ -329,8 +333,19 @@ namespace SelleVan.Common
                 case AMCPageCmdId.PageChange:
                     _currentPage = (Page)(int)wParam;
                     _previousPage = (Page)(int)lParam;
-                    // The record page burns the project.
-                    if (_currentPage == Page.Record && !_isBurning)
+                    // The engine shows the buttons that lead on from its pages; the record page burns
+                    // the project.
+                    if (_currentPage == Page.Content)
+                    {
+                        Post(WM_TOOLBAR_BUTTON_NEXT, 1, 1);
+                        Post(WM_TOOLBAR_BUTTON_SWITCHDISCFORMAT, 1, 1);
+                    }
+                    else if (_currentPage == Page.RecordSetup)
+                    {
+                        Post(Project.AvchdMode > AVCHDMedium_Mode.AM_AVCHD_DISC ? WM_TOOLBAR_BUTTON_WRITE : WM_TOOLBAR_BUTTON_BURN, 1, 1);
+                        Post(WM_TOOLBAR_BUTTON_SWITCHDISCFORMAT, 1, 1);
+                    }
+                    else if (_currentPage == Page.Record && !_isBurning)
                     {
                         SetBurning(true);
                     }
