@@ -97,6 +97,8 @@ namespace SelleVan.Common
 
         #region Methods
 
+        private static readonly object _fileLock = new object();
+
         public static string FilePath => Path.Combine(AppData.AppDataFolder, "Configuration.xml");
 
         /// <summary>
@@ -122,7 +124,7 @@ namespace SelleVan.Common
         {
             try
             {
-                lock (this)
+                lock (_fileLock)
                 {
                     using (var stream = File.Create(FilePath))
                     {
