@@ -1468,6 +1468,10 @@ namespace SelleVan
             AppendWriteToAVCHDSubMenu(_createExportMenu);
             AppendWriteToBluRayMenu(_createExportMenu);
             AppendWriteToDVDSubMenu(_createExportMenu);
+
+            OnPropertyChanged("CaptureImportMenu");
+            OnPropertyChanged("EditMenu");
+            OnPropertyChanged("CreateExportMenu");
         }
 
         private void CreateCaptureToHardDiskContinueMenu()
