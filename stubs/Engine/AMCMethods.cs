@@ -168,6 +168,12 @@ namespace SelleVan.Common
         private const int WM_APP_BURNING = 0x0C39;
         private const int WM_RECENT_PROJECT = 0x0C3F;
         private const int WM_NEWAUTOSAVEPROJECT = 0x0C40;
+        private const int WM_OPEN_MEDIAFILE_EXTERNALLY = 0x0C43;
+        private const int WM_MAKEMOVIE_EXTERNALLY = 0x0C44;
+        private const int WM_COPYDATA = 0x004A;
+        private const int WM_KEYDOWN = 0x0100;
+        private const int VK_F1 = 0x70;
+        private const int WM_TOOLBAR_BUTTON_SAVE = 3226;
         private const int WM_TOOLBAR_BUTTON_NEXT = 3228;
         private const int WM_TOOLBAR_BUTTON_ABORT = 3231;
         private const int WM_TOOLBAR_BUTTON_BURN = 3232;
@@ -184,6 +190,7 @@ namespace SelleVan.Common
         private static Page _previousPage;
         private static bool _isBurning;
         private static string _pageData;
+        private static Page _nextPage;
 
         internal static EngineProject Project { get; private set; } = new EngineProject();
 
@@ -203,8 +210,24 @@ namespace SelleVan.Common
         {
         }
 
+        /// <summary>
+        /// Another program hands media over with WM_COPYDATA, the UTF-16 file list as its data; the
+        /// list goes on to the main window as a string of this process. F1 asks for help.
+        /// </summary>
         public static void MessageHandler(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam)
         {
+            if (msg == WM_COPYDATA)
+            {
+                var data = (CopyData)Marshal.PtrToStructure(lParam, typeof(CopyData));
+                if (data.Id == (IntPtr)WM_OPEN_MEDIAFILE_EXTERNALLY || data.Id == (IntPtr)WM_MAKEMOVIE_EXTERNALLY)
+                {
+                    Send((int)data.Id, Marshal.PtrToStringUni(data.Data, data.Size / 2).TrimEnd('\0'));
+                }
+            }
+            else if (msg == WM_KEYDOWN && wParam == (IntPtr)VK_F1)
+            {
+                ShowMessage("Help belongs to the native engine, which is not part of this build.");
+            }
         }
 
         public static void DialogHandler(AMCDialogId id, IntPtr wParam, IntPtr lParam)
@@ -309,6 +332,15 @@ namespace SelleVan.Common
                         Project.DiscType = (ProjectType)(int)wParam;
                         Project.AvchdMode = (AVCHDMedium_Mode)(int)lParam;
                         Project.IsChanged = true;
+                        UpdateSaveButton();
+                    }
+                    return true;
+                case AMCCommandId.DragDrawEnable:
+                    // The start page has loaded: a project started on the page shown before goes on.
+                    if (wParam != IntPtr.Zero && _nextPage != Page.None)
+                    {
+                        SwitchTo(_nextPage);
+                        _nextPage = Page.None;
                     }
                     return true;
                 case AMCCommandId.QUERY_CONTENT_INSTALLED:
@@ -333,6 +365,7 @@ namespace SelleVan.Common
                 case AMCPageCmdId.PageChange:
                     _currentPage = (Page)(int)wParam;
                     _previousPage = (Page)(int)lParam;
+                    UpdateSaveButton();
                     // The engine shows the buttons that lead on from its pages; the record page burns
                     // the project.
                     if (_currentPage == Page.Content)
@@ -343,7 +376,7 @@ namespace SelleVan.Common
                     else if (_currentPage == Page.RecordSetup)
                     {
                         Post(Project.AvchdMode > AVCHDMedium_Mode.AM_AVCHD_DISC ? WM_TOOLBAR_BUTTON_WRITE : WM_TOOLBAR_BUTTON_BURN, 1, 1);
-                        Post(WM_TOOLBAR_BUTTON_SWITCHDISCFORMAT, 1, 1);
+                        Post(WM_TOOLBAR_BUTTON_SWITCHDISCFORMAT, 1, Project.Kind == ProjectKind.Disc ? 1 : 0);
                     }
                     else if (_currentPage == Page.Record && !_isBurning)
                     {
@@ -412,7 +445,34 @@ namespace SelleVan.Common
         }
 
         /// <summary>
-        /// Starts a project, after the open one may be saved; the dropped files become its items.
+        /// Shows the open project's first page; when that page is shown now, the start page comes
+        /// between, so that the page loads the new project.
+        /// </summary>
+        private static bool SwitchToFirstPage()
+        {
+            if (Order()[0] != _currentPage)
+            {
+                return SwitchTo(Order()[0]);
+            }
+            _nextPage = _currentPage;
+            return SwitchTo(Page.Start);
+        }
+
+        /// <summary>
+        /// The engine's pages show Save enabled while the project has unsaved changes; the editing
+        /// page sets its own.
+        /// </summary>
+        private static void UpdateSaveButton()
+        {
+            if (_currentPage != Page.Editing)
+            {
+                Post(WM_TOOLBAR_BUTTON_SAVE, 1, Project.IsChanged ? 1 : 0);
+            }
+        }
+
+        /// <summary>
+        /// Starts a project, after the open one may be saved; the dropped files become its items,
+        /// and a disc started from an editing project holds that project's movie.
         /// </summary>
         private static bool New(ProjectKind kind, ProjectType discType = ProjectType.PT_UNKNOWN, AVCHDMedium_Mode avchdMode = AVCHDMedium_Mode.ProjectType_None)
         {
@@ -420,14 +480,15 @@ namespace SelleVan.Common
             {
                 return false;
             }
-            Project = new EngineProject { Kind = kind, DiscType = discType, AvchdMode = avchdMode };
+            bool fromEditing = Project.Kind == ProjectKind.Editing && (kind == ProjectKind.Disc || kind == ProjectKind.EditableDisc) && _pageData == null;
+            Project = new EngineProject { Kind = kind, DiscType = discType, AvchdMode = avchdMode, Title = fromEditing ? Project.Title : new TitleLoadInfo() };
             if (_pageData != null)
             {
                 Project.Title.Items.AddRange(_pageData.Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries));
                 _pageData = null;
             }
             UpdateTitle();
-            return SwitchTo(Order()[0]);
+            return SwitchToFirstPage();
         }
 
         /// <summary>
@@ -455,7 +516,7 @@ namespace SelleVan.Common
                 Send(WM_RECENT_PROJECT, Project.Path);
             }
             UpdateTitle();
-            return SwitchTo(Order()[0]);
+            return SwitchToFirstPage();
         }
 
         private static bool Save(bool saveAs)
@@ -473,6 +534,7 @@ namespace SelleVan.Common
             Project.IsChanged = false;
             Send(WM_RECENT_PROJECT, path);
             UpdateTitle();
+            UpdateSaveButton();
             return true;
         }
 
@@ -560,6 +622,14 @@ namespace SelleVan.Common
             NativeMethods.SendMessage(_mainWindow, msg, w, l);
             Marshal.FreeHGlobal(w);
             Marshal.FreeHGlobal(l);
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct CopyData
+        {
+            public IntPtr Id;
+            public int Size;
+            public IntPtr Data;
         }
 
         #region The engine's own dialogs, kept apart so that no other path needs WPF
