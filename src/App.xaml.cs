@@ -89,7 +89,7 @@ namespace SelleVan
 
             // Only an exact pair like "-new:slideshow -filelist:x.txt" is recognized. The flag is
             // compared case-insensitively, and the prefix length is cut from the second argument,
-            // leaving "x.txt".
+            // leaving "x.txt", whose lines name the media files; a list that can't be read gives none.
             if (e.Args.Count() == 2)
             {
                 if (e.Args[0].ToLower().CompareTo("-new:slideshow") == 0)
@@ -97,6 +97,15 @@ namespace SelleVan
                     string tempstr = e.Args[1];
                     string strUse = "-filelist:";
                     filelist = tempstr.Substring(strUse.Length);
+                    try
+                    {
+                        filelist = System.IO.File.ReadAllText(filelist);
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.TraceError("Failed to read the file list: " + ex.Message);
+                        filelist = null;
+                    }
                 }
             }
 

@@ -294,7 +294,7 @@ namespace SelleVan
                 Cursor = System.Windows.Input.Cursors.Arrow;
             }));
 
-            SingletonObject<PowerManager>.Instance.CheckACPowerStatus();
+            _batteryMsgReported = SingletonObject<PowerManager>.Instance.CheckACPowerStatus();
 
             //Project auto save
             if (AppSolution.Configuration.Projects.IsAutoSaveEnable)
