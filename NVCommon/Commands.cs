@@ -30,11 +30,6 @@ namespace SelleVan.Common
         {
             _execute((T)parameter);
         }
-
-        public void RaiseCanExecuteChanged()
-        {
-            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-        }
     }
 
     /// <summary>

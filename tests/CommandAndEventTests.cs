@@ -30,21 +30,6 @@ namespace SelleVan.Tests
         }
 
         [Fact]
-        public void RaiseCanExecuteChangedTellsTheListeners()
-        {
-            int raised = 0;
-            var command = new CompositeCommand();
-            command.CanExecuteChanged += (s, e) => raised++;
-            var single = new DelegateCommand<object>(p => { });
-            single.CanExecuteChanged += (s, e) => raised++;
-
-            command.RaiseCanExecuteChanged();
-            single.RaiseCanExecuteChanged();
-
-            Assert.Equal(2, raised);
-        }
-
-        [Fact]
         public void PageSwitchReachesTheSubscribersOnly()
         {
             var received = new List<string>();

@@ -60,14 +60,14 @@ namespace SelleVan.EditingUI
 
         /// <summary>
         /// Writes the settings and saves them; an interval that is not a whole number of minutes
-        /// above 0 keeps the old one.
+        /// above 0 that the auto-save timer can take in milliseconds keeps the old one.
         /// </summary>
         private void Apply()
         {
             Configuration configuration = AppSolution.Configuration;
             configuration.Projects.IsAutoSaveEnable = _autoSave.IsChecked == true;
             int minutes;
-            if (int.TryParse(_autoSaveInterval.Text, out minutes) && minutes > 0)
+            if (int.TryParse(_autoSaveInterval.Text, out minutes) && minutes > 0 && minutes <= int.MaxValue / 60000)
             {
                 configuration.Projects.AutoSaveInterval = minutes;
             }

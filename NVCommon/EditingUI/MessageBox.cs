@@ -85,17 +85,20 @@ namespace SelleVan.EditingUI
     }
 
     /// <summary>
-    /// Asks whether to go on in spite of a warning.
+    /// Warns before going on; only the selection export asks whether to, as its caller acts on the
+    /// answer, and the other warnings answer true.
     /// </summary>
     public static class ContinueQueryHelper
     {
         public static bool GetQueryResult(QueryType type)
         {
-            string question = type == QueryType.WarningForBattery ? Strings.QueryBatteryWarning
+            bool asks = type == QueryType.SelectionByElement;
+            string text = type == QueryType.WarningForBattery ? Strings.QueryBatteryWarning
                 : type == QueryType.IgnoreLongVideoWarning ? Strings.QueryLongVideoWarning
                 : Strings.QuerySelectionByElement;
-            var content = new StackPanel { Children = { new TextBlock { Text = question, TextWrapping = TextWrapping.Wrap } } };
-            return MessageBox.Show(content, Strings.EditingUIDialogSelleVan, MessageBoxButtons.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
+            var content = new StackPanel { Children = { new TextBlock { Text = text, TextWrapping = TextWrapping.Wrap } } };
+            MessageBoxResult result = MessageBox.Show(content, Strings.EditingUIDialogSelleVan, asks ? MessageBoxButtons.YesNo : MessageBoxButtons.OK, asks ? MessageBoxImage.Question : MessageBoxImage.Warning);
+            return !asks || result == MessageBoxResult.Yes;
         }
     }
 }

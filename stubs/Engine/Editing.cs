@@ -103,12 +103,13 @@ namespace SelleVan.Editing
         }
 
         /// <summary>
-        /// Writes all items, or the selected ones, into the title.
+        /// Writes all items into the title, and where the selected ones stand when the selection is
+        /// wanted.
         /// </summary>
         public void SaveTitle(int titleId, ref TitleLoadInfo info, bool selection)
         {
             List<string> selected = _view == null ? new List<string>() : _view.SelectedItems.Cast<string>().ToList();
-            info.Items = selection ? selected : _items.ToList();
+            info.Items = _items.ToList();
             info.SelectedTimelines = selection ? selected.Select(item => _items.IndexOf(item)).ToList() : new List<int>();
         }
 
