@@ -168,6 +168,7 @@ namespace SelleVan.Common
         private const int WM_APP_BURNING = 0x0C39;
         private const int WM_RECENT_PROJECT = 0x0C3F;
         private const int WM_NEWAUTOSAVEPROJECT = 0x0C40;
+        private const int WM_SYNCTOTITLE = 0x0C42;
         private const int WM_OPEN_MEDIAFILE_EXTERNALLY = 0x0C43;
         private const int WM_MAKEMOVIE_EXTERNALLY = 0x0C44;
         private const int WM_COPYDATA = 0x004A;
@@ -635,10 +636,15 @@ namespace SelleVan.Common
         #region The engine's own dialogs, kept apart so that no other path needs WPF
 
         /// <summary>
-        /// Asks whether to save a project with unsaved changes; Cancel answers false.
+        /// Asks whether to save a project with unsaved changes; Cancel answers false. The editing
+        /// page first writes its latest edits into the title.
         /// </summary>
         private static bool AskToCloseProject()
         {
+            if (_currentPage == Page.Editing && _mainWindow != IntPtr.Zero)
+            {
+                NativeMethods.SendMessage(_mainWindow, WM_SYNCTOTITLE, IntPtr.Zero, IntPtr.Zero);
+            }
             return Project.Kind == ProjectKind.None || !Project.IsChanged || AskToSave();
         }
 
