@@ -641,9 +641,9 @@ namespace SelleVan.Common
         /// </summary>
         private static bool AskToCloseProject()
         {
-            if (_currentPage == Page.Editing && _mainWindow != IntPtr.Zero)
+            if (_currentPage == Page.Editing)
             {
-                NativeMethods.SendMessage(_mainWindow, WM_SYNCTOTITLE, IntPtr.Zero, IntPtr.Zero);
+                Send(WM_SYNCTOTITLE, null);
             }
             return Project.Kind == ProjectKind.None || !Project.IsChanged || AskToSave();
         }
