@@ -87,12 +87,12 @@ namespace SelleVan
         {
             base.OnStartup(e);
 
-            // Only an exact pair like "-new:slideshow -filelist:x.txt" is recognized. The flag is
-            // compared case-insensitively, and the prefix length is cut from the second argument,
+            // Only an exact pair like "-new:slideshow -filelist:x.txt" is recognized. The flag and
+            // prefix are compared case-insensitively, and the prefix is cut from the second argument,
             // leaving "x.txt", whose lines name the media files; a list that can't be read gives none.
             if (e.Args.Count() == 2)
             {
-                if (e.Args[0].ToLower().CompareTo("-new:slideshow") == 0)
+                if (e.Args[0].ToLower().CompareTo("-new:slideshow") == 0 && e.Args[1].ToLower().StartsWith("-filelist:"))
                 {
                     string tempstr = e.Args[1];
                     string strUse = "-filelist:";

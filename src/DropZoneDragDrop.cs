@@ -144,10 +144,13 @@ namespace SelleVan
 
         /// <summary>
         /// Opens a '|'-separated list of paths, such as "a.mp4|b.jpg", through the same flow as a
-        /// drop. Unlike OnDrop, any job already running is discarded.
+        /// drop. Like OnDrop, it is ignored while files are still being checked.
         /// </summary>
         public void OpenMediaFilesExternally(string mediafiles)
         {
+            if (_droppedFiles != null)
+                return;
+
             Reset();
             _droppedFiles = mediafiles.Split('|');
             // Create backgroudnworker

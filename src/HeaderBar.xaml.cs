@@ -163,8 +163,8 @@ namespace SelleVan
         }
 
         /// <summary>
-        /// Any Button anywhere in the visual tree of a hit element counts, not only the button
-        /// under the point, so a hit on a panel that contains buttons returns true.
+        /// Only a Button under the point counts, so a hit on an empty part of a panel that
+        /// contains buttons returns false.
         /// </summary>
         public static bool IsMouseOverButtons(System.Windows.Point pt, object obj)
         {
@@ -179,7 +179,7 @@ namespace SelleVan
             for (int i = 0; i < count; i++)
             {
                 DependencyObject d = VisualTreeHelper.GetChild(visual, i);
-                if (d is System.Windows.Controls.Button)
+                if (d is System.Windows.Controls.Button && IsMouseOverControl(pt, d))
                 {
                     return true;
                 }

@@ -196,12 +196,12 @@ namespace SelleVan
                     EditingViewSolution.Current.History.Redo();
                     break;
                 case ToolBarButtonId.Next:
-                    // An empty movie shows the fail message box but still goes on to sync and move
-                    // to the next page.
+                    // An empty movie shows the fail message box and stays on this page.
                     if (EditingMethods.Instance.IsEmpty)
                     {
                         AMCMethods.DialogHandler(AMCDialogId.FailMessageBox, IntPtr.Zero,
                                                      IntPtr.Zero);
+                        return;
                     }
                     SyncToTitle();
                     MainWindow.NextPage();

@@ -138,13 +138,14 @@ namespace SelleVan
                     AMCMethods.CommandHandler(AMCCommandId.AbortExport);
                     break;
 
-                // The long video query is asked only when at least one timeline is selected; its
-                // result is not checked, and the export command is sent in either case.
+                // The long video query is asked only when at least one timeline is selected;
+                // declining it cancels the export.
                 case ToolBarButtonId.StartExport:
                     var title = AMCMethods.ExpressFunc.GetTitleInfo();
                     if (title.SelectedTimelines != null && title.SelectedTimelines.Count > 0)
                     {
-                        EditingUI.ContinueQueryHelper.GetQueryResult(EditingUI.QueryType.IgnoreLongVideoWarning);
+                        if (!EditingUI.ContinueQueryHelper.GetQueryResult(EditingUI.QueryType.IgnoreLongVideoWarning))
+                            return;
                     }
 
                     AMCMethods.CommandHandler(AMCCommandId.Export);

@@ -60,6 +60,7 @@ namespace SelleVan
             // Try load project
             var ptr = Marshal.StringToHGlobalUni(path);
             var ret = AMCMethods.CommandHandler(AMCCommandId.START_LOAD_PROJECT, ptr, IntPtr.Zero);
+            Marshal.FreeHGlobal(ptr);
 
             //Remove invalid path from recent history
             if (!File.Exists(project.FullPath))

@@ -386,11 +386,10 @@ namespace SelleVan
                 // The combined result now lives in clientRgn, so the helper region can be freed
                 // right away.
                 NativeMethods.DeleteObject(bottomRightRgn);
-                // After SetWindowRgn succeeds the system owns the region handle passed in.
-                NativeMethods.SetWindowRgn(myhandle, clientRgn, 1);
-                // Deleting a region that SetWindowRgn has taken over is not expected, so any
-                // change to this ownership order needs care.
-                NativeMethods.DeleteObject(clientRgn);
+                // After SetWindowRgn succeeds the system owns the region handle passed in, so it
+                // is deleted here only when the call failed.
+                if (NativeMethods.SetWindowRgn(myhandle, clientRgn, 1) == 0)
+                    NativeMethods.DeleteObject(clientRgn);
             }
             else
             {
@@ -616,8 +615,8 @@ namespace SelleVan
         {
             NativeMethods.NativePoint mousePosition = new NativeMethods.NativePoint()
             {
-                X = (short)lParam,
-                Y = (short)((int)lParam >> 16)
+                X = (short)lParam.ToInt64(),
+                Y = (short)(lParam.ToInt64() >> 16)
             };
 
             NativeMethods.RECT windowPosition;

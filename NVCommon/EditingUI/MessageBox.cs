@@ -85,14 +85,14 @@ namespace SelleVan.EditingUI
     }
 
     /// <summary>
-    /// Warns before going on; only the selection export asks whether to, as its caller acts on the
-    /// answer, and the other warnings answer true.
+    /// Warns before going on; the selection and long video exports ask whether to, as their
+    /// callers act on the answer, and the battery warning answers true.
     /// </summary>
     public static class ContinueQueryHelper
     {
         public static bool GetQueryResult(QueryType type)
         {
-            bool asks = type == QueryType.SelectionByElement;
+            bool asks = type != QueryType.WarningForBattery;
             string text = type == QueryType.WarningForBattery ? Strings.QueryBatteryWarning
                 : type == QueryType.IgnoreLongVideoWarning ? Strings.QueryLongVideoWarning
                 : Strings.QuerySelectionByElement;
