@@ -40,7 +40,7 @@ namespace Ellemex.Framework.UXLibrary.Controls
                 window.WindowState == WindowState.Maximized ? WindowState.Normal : WindowState.Maximized);
             AddButton("Minimize", window => window.WindowState = WindowState.Minimized);
 
-            var title = new TextBlock { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, IsHitTestVisible = false };
+            var title = new TextBlock { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
             Children.Add(title);
             Loaded += (s, e) => title.SetBinding(TextBlock.TextProperty, new Binding("Title") { Source = Window.GetWindow(this) });
         }
