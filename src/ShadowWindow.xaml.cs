@@ -117,9 +117,9 @@ namespace SelleVan
             NativeMethods.RECT rc;
             NativeMethods.GetWindowRect(new WindowInteropHelper(targetWindow).Handle, out rc);
             double left = NativeMethods.ConvertPixelToDIU(rc.Left);
-            double ttop = NativeMethods.ConvertPixelToDIU(rc.Top);
+            double top = NativeMethods.ConvertPixelToDIU(rc.Top);
             this.Left = left - this.ShadowThickness.Left;
-            this.Top = ttop - this.ShadowThickness.Top;
+            this.Top = top - this.ShadowThickness.Top;
         }
 
         /// <summary>
@@ -173,13 +173,12 @@ namespace SelleVan
 
         void targetWindow_StateChanged(object sender, EventArgs e)
         {
-            // ShowWindow 0 hides the window and 5 shows it (SW_HIDE and SW_SHOW). A maximized
-            // target fills the screen, so the shadow is hidden and made fully transparent.
-            // Returning to Normal restores the opacity and shows it again.
+            // A maximized target fills the screen, so the shadow is hidden and made fully
+            // transparent. Returning to Normal restores the opacity and shows it again.
             switch (targetWindow.WindowState)
             {
                 case WindowState.Maximized:
-                    this.ShowWindow(0);
+                    this.ShowWindow(WindowExtensions.WindowShow.SW_HIDE);
                     this.Opacity = 0;
                     this.WindowState = WindowState.Normal;
                     break;
@@ -192,7 +191,7 @@ namespace SelleVan
                 case WindowState.Normal:
                     this.WindowState = WindowState.Normal;
                     this.Opacity = 1;
-                    this.ShowWindow(5);
+                    this.ShowWindow(WindowExtensions.WindowShow.SW_SHOW);
                     break;
                 default:
                     System.Diagnostics.Trace.Fail("Unexpected window state");
