@@ -94,9 +94,7 @@ namespace SelleVan
             {
                 if (e.Args[0].ToLower().CompareTo("-new:slideshow") == 0 && e.Args[1].ToLower().StartsWith("-filelist:"))
                 {
-                    string tempstr = e.Args[1];
-                    string strUse = "-filelist:";
-                    filelist = tempstr.Substring(strUse.Length);
+                    filelist = e.Args[1].Substring("-filelist:".Length);
                     try
                     {
                         filelist = System.IO.File.ReadAllText(filelist);
@@ -229,9 +227,9 @@ namespace SelleVan
                 // propagate.
                 Trace.TraceError(@"It might be a bug in EllemexApplication. Framework exception:" + ex);
             }
-            catch (NullReferenceException ex2)
+            catch (NullReferenceException ex)
             {
-                Trace.TraceError(@"It might be a bug in EllemexApplication. NullReference exception:" + ex2);
+                Trace.TraceError(@"It might be a bug in EllemexApplication. NullReference exception:" + ex);
             }
             
             Trace.TraceInformation("App.OnExit() called baseclass' implementation");
