@@ -23,18 +23,18 @@ namespace SelleVan
                     }
                 }
                 
-                double Width = System.Convert.ToDouble(values[0]);
-                double Height = System.Convert.ToDouble(values[1]);
+                double containerWidth = System.Convert.ToDouble(values[0]);
+                double containerHeight = System.Convert.ToDouble(values[1]);
                 double imageWidth = System.Convert.ToDouble(values[2]);
                 double imageHeight = System.Convert.ToDouble(values[3]);
-                if (Width < imageWidth || Height < imageHeight)
+                if (containerWidth < imageWidth || containerHeight < imageHeight)
                 {
                     return new System.Windows.Thickness(0, 0, 0, 0);
                 }
 
                 // Offsets are cut to whole pixels, e.g. container 101 by 50 with image 40 by 20
                 // gives left 30 and top 15.
-                return new System.Windows.Thickness((int)((Width - imageWidth) / 2), (int)((Height - imageHeight) / 2), 0, 0);
+                return new System.Windows.Thickness((int)((containerWidth - imageWidth) / 2), (int)((containerHeight - imageHeight) / 2), 0, 0);
             }
             catch (Exception)
             {

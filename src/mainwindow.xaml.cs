@@ -745,22 +745,22 @@ namespace SelleVan
                 System.Drawing.Rectangle workingArea = System.Windows.Forms.Screen.PrimaryScreen.WorkingArea;
 
                 // resize main window if needed:
-                double _Top = NativeMethods.ConvertPixelToDIU(workingArea.Top);
-                double _Height = NativeMethods.ConvertPixelToDIU(workingArea.Height);
-                double _Left = NativeMethods.ConvertPixelToDIU(workingArea.Left);
-                double _Width = NativeMethods.ConvertPixelToDIU(workingArea.Width);
+                double top = NativeMethods.ConvertPixelToDIU(workingArea.Top);
+                double height = NativeMethods.ConvertPixelToDIU(workingArea.Height);
+                double left = NativeMethods.ConvertPixelToDIU(workingArea.Left);
+                double width = NativeMethods.ConvertPixelToDIU(workingArea.Width);
 
-                if (this.Height > _Height)
+                if (this.Height > height)
                 {
                     this.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
-                    this.Top = _Top;
-                    this.Height = _Height;
+                    this.Top = top;
+                    this.Height = height;
                 }
-                if (this.Width > _Width)
+                if (this.Width > width)
                 {
                     this.WindowStartupLocation = System.Windows.WindowStartupLocation.Manual;
-                    this.Left = _Left;
-                    this.Width = _Width;
+                    this.Left = left;
+                    this.Width = width;
                 }
             }
 
